@@ -83,6 +83,14 @@ public sealed class RecordingService : IDisposable
             }
         };
 
+        // The recorder of a finished recording is released before it is replaced.
+        if (_recorder is not null)
+        {
+            _recorder.OnRecordingComplete -= Complete;
+            _recorder.OnRecordingFailed -= Fail;
+            _recorder.Dispose();
+        }
+
         _recorder = Recorder.CreateRecorder(options);
         _recorder.OnRecordingComplete += Complete;
         _recorder.OnRecordingFailed += Fail;
