@@ -14,5 +14,5 @@ public sealed record MonitorInfo(
     /// <summary>
     /// The primary monitor shows a localized label instead of its device name.
     /// </summary>
-    public string DisplayName { get => $"{(IsPrimary ? LocalizationService.Instance.T("Hauptmonitor") : DeviceName)}  ·  {Width} × {Height}"; }
+    public string DisplayName => $"{(IsPrimary ? LocalizationService.Instance.T("Hauptmonitor") : DeviceName)}  ·  {Width} × {Height}";
 }
