@@ -1,5 +1,4 @@
 using System.Linq;
-using System;
 using System.Windows;
 using System.Windows.Controls;
 using GameCam.Models;
@@ -22,7 +21,7 @@ public partial class ExpertSettingsWindow : Window
     public ExpertSettingsWindow(MonitorInfo monitor, int width, int height, int fps, int bitrate, bool hardwareEncoding)
     {
         InitializeComponent();
-        LocalizationService.Instance.Apply(this);
+        _loc.Apply(this);
         _monitor = monitor;
         SelectByTag(ResolutionBox, $"{width}x{height}");
         SelectByTag(FpsBox, fps.ToString());

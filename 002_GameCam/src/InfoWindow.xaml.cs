@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Windows;
+using GameCam.Services;
 
 namespace GameCam;
 
@@ -10,7 +11,7 @@ public partial class InfoWindow : Window
     public InfoWindow()
     {
         InitializeComponent();
-        GameCam.Services.LocalizationService.Instance.Apply(this);
+        LocalizationService.Instance.Apply(this);
     }
 
     private static void OpenUrl(string url)
